@@ -35,6 +35,7 @@ namespace cBrowser
 
                 this.Opacity = 0;
                 this.TopMost = true;
+                this.tmLoad.Start();
                 Application.DoEvents();
                 this.Refresh();
                 Application.DoEvents();
@@ -111,7 +112,7 @@ namespace cBrowser
 
         private bool GetUrl()
         {
-            string sShortCutFile = String.Format("{0}\\..\\resource\\help\\newsletter.url", Application.StartupPath);
+            string sShortCutFile = Path.Combine(Application.StartupPath, "..", "resource", "help", "newsletter.url");
             
 
             FileInfo fShortcutFile = new FileInfo(sShortCutFile);
