@@ -103,10 +103,10 @@ namespace cBrowser
 
             catch (Exception err)
             {
-                WriteLog(String.Format("{0} - WriteLog", err.Message));
-                WriteLog("******************************  Exception  *******************************");
+                Console.Error.WriteLine(String.Format("{0} - WriteLog", err.Message));
+                Console.Error.WriteLine("******************************  Exception  *******************************");
                 Environment.ExitCode = -1;
-                WriteLog(String.Format("Invalid url\nExiting application with exit code {0}", Environment.ExitCode.ToString()));
+                Console.Error.WriteLine(String.Format("Invalid url\nExiting application with exit code {0}", Environment.ExitCode.ToString()));
             }
         }
 
@@ -248,6 +248,7 @@ namespace cBrowser
                 WriteLog(err.Message);
                 Environment.ExitCode = -1;
                 WriteLog(String.Format("Invalid url\nExiting application with exit code {0}", Environment.ExitCode.ToString()));
+                Environment.Exit(-1);
             }
         }
 

@@ -132,6 +132,22 @@ namespace cBrowser.Tests
         }
 
         [Fact]
+        public void UnwritableTimeStampExitsMinusOne()
+        {
+            Directory.CreateDirectory(this.TimeStamp);
+            Assert.Equal(255, this.Run(this.sPageUrl));
+            Assert.Contains("Exiting application with exit code -1", this.Log());
+        }
+
+        [Fact]
+        public void UnwritableLogStillShowsTheNews()
+        {
+            Directory.CreateDirectory(Path.Combine(this.sRoot, "bin", "cBrowser.log.cfg"));
+            Assert.Null(this.Run(this.sPageUrl));
+            Assert.Equal("<P>UPDATE|2026-12-01</P>", File.ReadAllText(this.TimeStamp).Trim());
+        }
+
+        [Fact]
         public void PageWithoutStampExitsMinusOne()
         {
             this.sPage = "<p>No news</p>\n";
