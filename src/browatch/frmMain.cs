@@ -84,16 +84,16 @@ namespace cBrowser
                 string sTimeSpan;
                 sTimeSpan = String.Format("{0}{1}{2}{3}{4}|{5}{6}{7}{8}{9}{10}{11}|",
                     (DateTime.Now.Day.ToString()).PadLeft(2, '0'),
-                    (char)92,
+                    '\\',
                     (DateTime.Now.Month.ToString()).PadLeft(2, '0'),
-                    (char)92,
+                    '\\',
                     DateTime.Now.Year.ToString(),
                     (DateTime.Now.TimeOfDay.Hours.ToString()).PadLeft(2, '0'),
-                    (char)58,
+                    ':',
                     (DateTime.Now.TimeOfDay.Minutes.ToString()).PadLeft(2, '0'),
-                    (char)58,
+                    ':',
                     (DateTime.Now.TimeOfDay.Seconds.ToString()).PadLeft(2, '0'),
-                    (char)58,
+                    ':',
                     (DateTime.Now.TimeOfDay.Milliseconds.ToString()).PadLeft(3, '0'));
 
                 w.WriteLine(String.Format("{0}{1}", sTimeSpan, sLogLine));
