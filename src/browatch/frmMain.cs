@@ -181,11 +181,11 @@ namespace cBrowser
                             if (System.IO.File.Exists(sTimeStamp))
                             {
                                 StreamReader rTimeStamp = new StreamReader(this.sTimeStamp);
-                                string sLine2 = rTimeStamp.ReadLine();
+                                string sTimeStampLine = rTimeStamp.ReadLine();
                                 rTimeStamp.Dispose();
-                                sLine2 = sLine2.Trim().ToUpper();
+                                sTimeStampLine = sTimeStampLine.Trim().ToUpper();
 
-                                if (sLine2 != sLine)
+                                if (sTimeStampLine != sLine)
                                 {
                                     //time changed, model
                                     bOpen = true;
