@@ -236,8 +236,7 @@ namespace cBrowser
                     }
                 }
 
-                string sCompare = this.wbMain.Url.ToString();
-                if (sCompare.Trim().ToUpper() != this.sUrl.Trim().ToUpper())
+                if (this.wbMain.Url.ToString().Trim().ToUpper() != this.sUrl.Trim().ToUpper())
                 {
                     this.TopMost = false;
                 }
